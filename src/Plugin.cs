@@ -7,8 +7,6 @@ using UnityEngine;
 
 namespace SquishPlugin
 {
-    [BepInPlugin("SquishPlugin", "SquishPlugin", "1.0.0")]
-    [BepInDependency("evaisa.lethallib", BepInDependency.DependencyFlags.HardDependency)]
     public class Plugin : BaseUnityPlugin
     {
         public static AssetBundle SquishAssetBundle;

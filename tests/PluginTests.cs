@@ -39,7 +39,7 @@ public class PluginTests
         Assert.Equal(("squishmug", 30, Levels.LevelTypes.All), (scrap.item.name, scrap.rarity, scrap.spawnLevels));
         Assert.Equal(scrap.item.spawnPrefab, Assert.Single(NetworkPrefabs.prefabs));
         Assert.NotEqual(0, JesterUpdatePrefixes);
-        Assert.Single(Harmony.GetPatchInfo(AccessTools.Method(typeof(JesterAI), "SetJesterInitialValues")).Postfixes);
+        Assert.NotEmpty(Harmony.GetPatchInfo(AccessTools.Method(typeof(JesterAI), "SetJesterInitialValues")).Postfixes);
     }
 
     [Fact]

@@ -35,6 +35,7 @@ public class PluginTests
     public void Awake_registers_the_mug_as_scrap_and_applies_the_patches()
     {
         Assert.Contains("Registered SquishMug Scrap item.", Host.StartLog);
+        Assert.DoesNotContain("Could not load AssetBundle!", Host.StartLog);
         var scrap = Assert.Single(Items.scrapItems);
         Assert.Equal(("squishmug", 30, Levels.LevelTypes.All), (scrap.item.name, scrap.rarity, scrap.spawnLevels));
         Assert.Equal(scrap.item.spawnPrefab, Assert.Single(NetworkPrefabs.prefabs));

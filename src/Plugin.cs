@@ -14,7 +14,7 @@ namespace SquishPlugin
 
         private void Awake()
         {
-            mls = new ManualLogSource("SquishCompany");
+            mls = BepInEx.Logging.Logger.CreateLogSource("SquishCompany");
             registerAssets();
         }
 

@@ -34,6 +34,14 @@ namespace BepInEx
 
 namespace BepInEx.Logging
 {
+    public static class Logger
+    {
+        /// <summary>
+        /// Creates a log source that the logging system writes out.
+        /// </summary>
+        public static ManualLogSource CreateLogSource(string sourceName) => new(sourceName);
+    }
+
     public class ManualLogSource(string sourceName)
     {
         public void LogInfo(object data) => Log("Info", data);

@@ -146,19 +146,19 @@ internal class JesterAIPatcher
                 // seconds.
                 if (!(bool)targetingPlayer.GetValue(__instance))
                 {
-                    bool flag = false;
-                    int num = 0;
+                    bool anyPlayerInside = false;
+                    int i = 0;
                     // The whole list is scanned every frame; one controlled player inside is
                     // enough to stop the countdown.
-                    while (num < StartOfRound.Instance.allPlayerScripts.Length)
+                    while (i < StartOfRound.Instance.allPlayerScripts.Length)
                     {
-                        if (StartOfRound.Instance.allPlayerScripts[num].isPlayerControlled && StartOfRound.Instance.allPlayerScripts[num].isInsideFactory)
+                        if (StartOfRound.Instance.allPlayerScripts[i].isPlayerControlled && StartOfRound.Instance.allPlayerScripts[i].isInsideFactory)
                         {
-                            flag = true;
+                            anyPlayerInside = true;
                         }
-                        num++;
+                        i++;
                     }
-                    if (!flag)
+                    if (!anyPlayerInside)
                     {
                         noPlayersToChaseTimer.SetValue(__instance, (float)noPlayersToChaseTimer.GetValue(__instance) - Time.deltaTime);
                         if ((float)noPlayersToChaseTimer.GetValue(__instance) <= 0f)

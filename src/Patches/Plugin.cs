@@ -42,16 +42,16 @@ public class Plugin : BaseUnityPlugin
         }
 
         // The asset path must match the one stored in the bundle exactly, or no item is returned.
-        var enemyPrefab = SquishAssetBundle.LoadAsset<Item>("assets/models/squishmug/squishmug.asset");
+        var squishItem = SquishAssetBundle.LoadAsset<Item>("assets/models/squishmug/squishmug.asset");
 
         // Mixer Groups
-        Utilities.FixMixerGroups(enemyPrefab.spawnPrefab);
+        Utilities.FixMixerGroups(squishItem.spawnPrefab);
 
         // Network Prefab
-        NetworkPrefabs.RegisterNetworkPrefab(enemyPrefab.spawnPrefab);
+        NetworkPrefabs.RegisterNetworkPrefab(squishItem.spawnPrefab);
 
         // Adds the mug as scrap to every level type with a spawn weight of 30.
-        LethalLib.Modules.Items.RegisterScrap(enemyPrefab, 30, LevelTypes.All);
+        LethalLib.Modules.Items.RegisterScrap(squishItem, 30, LevelTypes.All);
         Logger.LogInfo("Registered SquishMug Scrap item.");
 
     }
